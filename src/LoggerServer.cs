@@ -5,7 +5,7 @@ namespace IxriNia
 {
     public static class LoggerServer
     {
-        public static string BaseURL = "http://203.0.113.10/Portal/api/";
+        public static string BaseURL = System.Environment.GetEnvironmentVariable("LOGGER_BASE_URL") ?? "http://203.0.113.10/Portal/api/";
         public static string AuthUrl = $"{BaseURL}Auth/";
         public static string LoggerURL = $"{BaseURL}Dam/";
         public static string ReportURL = $"{BaseURL}Report/";
