@@ -36,17 +36,17 @@ public static class Portal
             var readings = dam.Readings.OrderBy(reading => reading.Date).ToList();
             return Results.Ok(new
             {
-                Rain = readings.Where(reading => reading.Rain != null).TakeLast(1).Select(last => new
+                Rain = readings.Where(reading => reading.Rain != null).GroupBy(reading => reading.Station ?? dam.RainStation).Select(station => new
                 {
-                    FromDate = last.Date,
-                    EndDate = last.Date,
-                    YearStartDate = new DateTime(last.Date.Year, 1, 1),
-                    YearEndDate = last.Date,
-                    StationName = dam.RainStation,
-                    LastDayRain = last.Rain,
-                    YearRain = readings.Where(reading => reading.Date.Year == last.Date.Year).Sum(reading => reading.Rain),
+                    FromDate = station.Last().Date,
+                    EndDate = station.Last().Date,
+                    YearStartDate = new DateTime(station.Last().Date.Year, 1, 1),
+                    YearEndDate = station.Last().Date,
+                    StationName = station.Key,
+                    LastDayRain = station.Last().Rain,
+                    YearRain = station.Where(reading => reading.Date.Year == station.Last().Date.Year).Sum(reading => reading.Rain),
                 }),
-                Water = readings.TakeLast(1).Select(last => new
+                Water = readings.Where(reading => reading.Level != null).TakeLast(1).Select(last => new
                 {
                     ReadingDate = last.Date,
                     StationName = dam.Name,
@@ -65,5 +65,5 @@ public static class Portal
 
     record Dam(int Id, string Name, string Owner, string Basin, string Area, string River, double Capacity, bool IsInFeet, string RainStation, List<Reading> Readings);
 
-    record Reading(DateTime Date, decimal? Rain, string Level, string Volume);
+    record Reading(DateTime Date, string Station, decimal? Rain, string Level, string Volume);
 }
