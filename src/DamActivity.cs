@@ -17,35 +17,49 @@ namespace IxriNia
             base.OnCreate(bundle);
 
             SetContentView(Resource.Layout.Dam);
-            LoggerModel[] items = GetLoggerList();
-            var linearLayout = FindViewById<LinearLayout>(Resource.Id.DamViewId);
-            foreach (var item in items)
+            new System.Threading.Thread(() =>
             {
-                RelativeLayout relativeLayout = new RelativeLayout(this);
-                relativeLayout.SetMinimumWidth(300);
-
-
-                Button btn = new Button(this);
-                btn.Id = item.Id;
-                btn.Click += (param, eventArgs) =>
+                LoggerModel[] items = GetLoggerList();
+                RunOnUiThread(() =>
                 {
-                    LoggerServer.DamId = btn.Id;
-                };
-                btn.SetTextColor(new Color(150, 150, 150));
-                btn.Text = item.Name;
-                btn.SetWidth(200);
-                btn.SetHeight(50);
-                relativeLayout.AddView(btn);
+                    var linearLayout = FindViewById<LinearLayout>(Resource.Id.DamViewId);
+                    foreach (var item in items)
+                    {
+                        RelativeLayout relativeLayout = new RelativeLayout(this);
+                        relativeLayout.SetMinimumWidth(300);
 
-                linearLayout.AddView(relativeLayout);
-            }
+
+                        Button btn = new Button(this);
+                        btn.Id = item.Id;
+                        btn.Click += (param, eventArgs) =>
+                        {
+                            LoggerServer.DamId = btn.Id;
+                        };
+                        btn.SetTextColor(new Color(150, 150, 150));
+                        btn.Text = item.Name;
+                        btn.SetWidth(200);
+                        btn.SetHeight(50);
+                        relativeLayout.AddView(btn);
+
+                        linearLayout.AddView(relativeLayout);
+                    }
+                });
+            }).Start();
         }
 
         private LoggerModel[] GetLoggerList()
         {
             string url = $"{LoggerServer.LoggerURL}{LoggerServer.Token}";
-            var items = Helper.GetResponse<IEnumerable<LoggerModel>>(url);
-            return items.ToArray();
+            try
+            {
+                var items = Helper.GetResponse<IEnumerable<LoggerModel>>(url);
+                return items.ToArray();
+            }
+            catch
+            {
+                StartActivity(new Intent(this, typeof(MainActivity)));
+                return new LoggerModel[0];
+            }
         }
     }
 }

@@ -28,7 +28,7 @@ namespace IxriNia
 
         private void HandleProgress()
         {
-            HandleLoggerList();
+            new System.Threading.Thread(HandleLoggerList).Start();
         }
 
         private void OnListItemClick(object sender, AdapterView.ItemClickEventArgs e)
@@ -46,10 +46,13 @@ namespace IxriNia
             try
             {
                 _model = GetLoggerList();
-                ListView listView = FindViewById<ListView>(Resource.Id.LoggerListView);
-                listView.Adapter = new LoggerAdapter(this,
-                    _model);
-                listView.ItemClick += OnListItemClick;
+                RunOnUiThread(() =>
+                {
+                    ListView listView = FindViewById<ListView>(Resource.Id.LoggerListView);
+                    listView.Adapter = new LoggerAdapter(this,
+                        _model);
+                    listView.ItemClick += OnListItemClick;
+                });
             }
             catch (Exception ex)
             {

@@ -27,6 +27,7 @@ namespace IxriNia
                     var strResult = responseContent.Result;
                     return JsonConvert.DeserializeObject<T>(strResult);
                 }
+                taskRes.Result.EnsureSuccessStatusCode();
             }
             return null;
         }

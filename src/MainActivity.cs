@@ -81,7 +81,7 @@ namespace IxriNia
         {
             try
             {
-                string url = $"{LoggerServer.AuthUrl}{userName}/{password}";
+                string url = $"{LoggerServer.AuthUrl}{Uri.EscapeDataString(userName)}/{Uri.EscapeDataString(password)}";
                 var model = Helper.GetResponse<AuthenticationModel>(url);
                 if (model.Success)
                 {

@@ -25,7 +25,7 @@ namespace IxriNia
 
             SetContentView(Resource.Layout.Message);
             Helper.SetUserInfo(this, Resource.Id.messageUserLoginName, Resource.Id.messageLogoutLink);
-            HandleProgress();
+            new System.Threading.Thread(HandleProgress).Start();
         }
 
         private void HandleProgress()
@@ -47,10 +47,13 @@ namespace IxriNia
         {
             string url = $"{LoggerServer.SMSURL}{LoggerServer.Token}/{LoggerServer.DamId}";
             var sms = Helper.GetResponse<SMSModel>(url);
-            var button = FindViewById<Button>(Resource.Id.buttonName);
-            button.Text = LoggerServer.Dam;
-            HandleRainData(sms.Rain);
-            HandleWaterData(sms.Water);
+            RunOnUiThread(() =>
+            {
+                var button = FindViewById<Button>(Resource.Id.buttonName);
+                button.Text = LoggerServer.Dam;
+                HandleRainData(sms.Rain);
+                HandleWaterData(sms.Water);
+            });
         }
         private void HandleRainData(List<RainFallMessageModel> rain)
         {
@@ -64,7 +67,7 @@ namespace IxriNia
             foreach (var model in rain)
             {
                 var rainTextView = FindViewById<TextView>(Resource.Id.textViewRain);
-                rainTextView.Text = $"Date: {model.FromDate.ToString("dd/MM/yyyy")}\nYesterday's Rainfall : {model.LastDayRain} mm\nTotal Rainfall : {model.YearRain} mm\n{string.Empty}";
+                rainTextView.Text += $"Date: {model.FromDate.ToString("dd/MM/yyyy")}\nYesterday's Rainfall : {model.LastDayRain} mm\nTotal Rainfall : {model.YearRain} mm\n{string.Empty}";
 
             }
         }
@@ -87,7 +90,7 @@ namespace IxriNia
                     tagVol = "McFt";
                 }
                 var waterTextView = FindViewById<TextView>(Resource.Id.textViewWater);
-                waterTextView.Text = $"Date: {model.ReadingDate.ToString("dd/MM/yyyy")}\nWater Level : {model.WaterLevel} {tagLevel}\nVolume : {model.WaterVolume} {tagVol}\n{string.Empty}";
+                waterTextView.Text += $"Date: {model.ReadingDate.ToString("dd/MM/yyyy")}\nWater Level : {model.WaterLevel} {tagLevel}\nVolume : {model.WaterVolume} {tagVol}\n{string.Empty}";
             }
         }
     }

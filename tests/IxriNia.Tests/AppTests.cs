@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using Android;
 using IxriNia;
 using Microsoft.AspNetCore.Builder;
@@ -37,12 +39,14 @@ public class AppTests : IClassFixture<PortalServer>
         Assert.True(Device.Wait(() => Device.Top is T && Device.Top != before), $"{typeof(T).Name} did not show:\n{Device.Screen}");
     }
 
+    static void Shows(string text) => Assert.True(Device.Wait(() => Device.Screen.Contains(text)), Device.Screen);
+
     static void Open<T>() => Then<T>(() => Device.Start(typeof(T)));
 
-    static void LogIn(string password)
+    static void LogIn(string password, string userName = "asha")
     {
         Open<MainActivity>();
-        Device.Send("type editText3 asha");
+        Device.Send($"type editText3 {userName}");
         Device.Send($"type editText4 {password}");
         Device.Send("click button3");
     }
@@ -54,13 +58,17 @@ public class AppTests : IClassFixture<PortalServer>
     public void LogInShowsEveryDamOrSaysWhyNot()
     {
         LogIn("wrong");
-        Assert.True(Device.Wait(() => Device.Screen.Contains("erroMsg: Invalid user name or password")), Device.Screen);
+        Shows("erroMsg: Invalid user name or password");
         Assert.IsType<MainActivity>(Device.Top);
         Assert.Empty(Store.FindAccountsForService("Logger"));
 
         Then<DamListActivity>(() => LogIn("monsoon"));
-        Assert.Contains("userLoginName: Asha Rao\nlogoutLink: Logout\nText1: Hill Lake\nText1: Stone Gap\nText1: Dry Ford\n", Device.Screen);
+        Shows("userLoginName: Asha Rao\nlogoutLink: Logout\nText1: Hill Lake\nText1: Stone Gap\nText1: Dry Ford\n");
         Assert.Equal("monsoon", Store.FindAccountsForService("Logger").Single().Properties["Password"]);
+
+        Store.Delete(Store.FindAccountsForService("Logger").Single(), "Logger");
+        Then<DamListActivity>(() => LogIn("rain#50%", "ravi"));
+        Shows("userLoginName: Ravi Das\n");
     }
 
     [Fact]
@@ -83,18 +91,19 @@ public class AppTests : IClassFixture<PortalServer>
     public void PickingADamShowsItsCurrentDataInItsUnits()
     {
         Then<DamListActivity>(() => LogIn("monsoon"));
+        Shows("Text1: Dry Ford");
         Then<SMSActivity>(() => Device.Send("pick LoggerListView 0"));
-        Assert.Contains("buttonName: Hill Lake\ntextViewRain: Date: 04/01/2026\nYesterday's Rainfall : 2.5 mm\nTotal Rainfall : 4.0 mm\n", Device.Screen);
+        Shows("buttonName: Hill Lake\ntextViewRain: Date: 04/01/2026\nYesterday's Rainfall : 2.5 mm\nTotal Rainfall : 4.0 mm\nDate: 04/01/2026\nYesterday's Rainfall : 6.5 mm\n");
         Assert.Contains("textViewWater: Date: 04/01/2026\nWater Level : 610.95 mtrs\nVolume : 198.7 mcum\n", Device.Screen);
 
         Device.Send("back");
         Then<SMSActivity>(() => Device.Send("pick LoggerListView 1"));
-        Assert.Contains("buttonName: Stone Gap\n", Device.Screen);
+        Shows("buttonName: Stone Gap\n");
         Assert.Contains("Water Level : 2004.9 ft\nVolume : 7390 McFt\n", Device.Screen);
 
         Device.Send("back");
         Then<SMSActivity>(() => Device.Send("pick LoggerListView 2"));
-        Assert.Contains("buttonName: Dry Ford\ntextViewWater: Date: 04/01/2026\nWater Level : 522.00 mtrs", Device.Screen);
+        Shows("buttonName: Dry Ford\ntextViewWater: Date: 04/01/2026\nWater Level : 522.00 mtrs");
         Assert.DoesNotContain("textViewRain", Device.Screen);
     }
 
@@ -114,14 +123,28 @@ public class AppTests : IClassFixture<PortalServer>
         LoggerServer.Token = "refused";
         Then<MainActivity>(() => Device.Start(typeof(DamListActivity)));
         Assert.Empty(Store.FindAccountsForService("Logger"));
+
+        var stalled = new TcpListener(IPAddress.Loopback, 0);
+        stalled.Start();
+        var loggerUrl = LoggerServer.LoggerURL;
+        LoggerServer.LoggerURL = $"http://{stalled.LocalEndpoint}/Dam/";
+        StoreLogin("monsoon");
+        Open<DamListActivity>();
+        var request = stalled.AcceptTcpClient();
+        LoggerServer.LoggerURL = loggerUrl;
+        stalled.Stop();
+        Then<MainActivity>(request.Close);
     }
 
     [Fact]
     public void DamActivityHasAButtonPerDamThatPicksIt()
     {
+        LoggerServer.Token = "refused";
+        Then<MainActivity>(() => Device.Start(typeof(DamActivity)));
+
         Then<DamListActivity>(() => LogIn("monsoon"));
         Open<DamActivity>();
-        Assert.EndsWith("== Dams ==\n1: Hill Lake\n2: Stone Gap\n3: Dry Ford\n", Device.Screen);
+        Shows("== Dams ==\n1: Hill Lake\n2: Stone Gap\n3: Dry Ford\n");
         Device.Send("click 2");
         Device.Sync();
         Assert.Equal(2, LoggerServer.DamId);
