@@ -64,12 +64,12 @@ namespace Android
             return done();
         }
 
-        // type <view> <text>, click <view>, pick <view> <row>, back, wait <ActivityClass>
+        // type <view> <text>, click <view>, pick <view> <row>, back, wait <ActivityClass or text on the screen>
         public static void Send(string line)
         {
             var word = line.Split(' ', 3);
             if (word[0] == "wait")
-                Wait(() => Top?.GetType().Name == word[1]);
+                Wait(() => Top?.GetType().Name == word[1] || Screen.Contains(line.Substring(5)));
             else
                 Post(() => Run(word));
         }
