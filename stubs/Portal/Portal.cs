@@ -36,16 +36,16 @@ public static class Portal
             var readings = dam.Readings.OrderBy(reading => reading.Date).ToList();
             return Results.Ok(new
             {
-                Rain = readings.Where(reading => reading.Rain != null).GroupBy(reading => reading.Station ?? dam.RainStation).Select(station => new
+                Rain = readings.Where(reading => reading.Rain != null).GroupBy(reading => reading.Station ?? dam.RainStation).SelectMany(station => station.TakeLast(1).Select(last => new
                 {
-                    FromDate = station.Last().Date,
-                    EndDate = station.Last().Date,
-                    YearStartDate = new DateTime(station.Last().Date.Year, 1, 1),
-                    YearEndDate = station.Last().Date,
+                    FromDate = last.Date,
+                    EndDate = last.Date,
+                    YearStartDate = new DateTime(last.Date.Year, 1, 1),
+                    YearEndDate = last.Date,
                     StationName = station.Key,
-                    LastDayRain = station.Last().Rain,
-                    YearRain = station.Where(reading => reading.Date.Year == station.Last().Date.Year).Sum(reading => reading.Rain),
-                }),
+                    LastDayRain = last.Rain,
+                    YearRain = station.Where(reading => reading.Date.Year == last.Date.Year).Sum(reading => reading.Rain),
+                })),
                 Water = readings.Where(reading => reading.Level != null).TakeLast(1).Select(last => new
                 {
                     ReadingDate = last.Date,
