@@ -144,7 +144,7 @@ public class AppTests : IClassFixture<PortalServer>
 
         Then<DamListActivity>(() => LogIn("monsoon"));
         Open<DamActivity>();
-        Shows("== Dams ==\n1: Hill Lake\n2: Stone Gap\n3: Dry Ford\n");
+        Assert.True(Device.Wait(() => Device.Screen.EndsWith("== Dams ==\n1: Hill Lake\n2: Stone Gap\n3: Dry Ford\n")), Device.Screen);
         Device.Send("click 2");
         Device.Sync();
         Assert.Equal(2, LoggerServer.DamId);
